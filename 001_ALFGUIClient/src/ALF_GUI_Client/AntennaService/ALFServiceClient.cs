@@ -1,0 +1,43 @@
+namespace ALF_GUI_Client.AntennaService {
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    public class ALFServiceClient : System.ServiceModel.ClientBase<IALFService>, IALFService {
+        private System.Security.Cryptography.X509Certificates.X509Certificate2 _certificate;
+        private System.IdentityModel.Tokens.SecurityToken _token;
+
+        public ALFServiceClient(System.Security.Cryptography.X509Certificates.X509Certificate2 certificate) {
+            _certificate = certificate;
+            _token = ALF_GUI_Client.Security.SecurityTokenManager.GetSecurityToken(_certificate);
+        }
+
+        protected override IALFService CreateChannel() {
+            System.ServiceModel.ChannelFactory<IALFService> channelFactory = new System.ServiceModel.ChannelFactory<IALFService>("AntennaService");
+            channelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.ChainTrust;
+            Microsoft.IdentityModel.Protocols.WSTrust.ChannelFactoryOperations.ConfigureChannelFactory(channelFactory);
+            channelFactory.Credentials.SupportInteractive = false;
+            return channelFactory.CreateChannelWithIssuedToken(_token);
+        }
+        public ALFServiceClient() {
+        }
+        
+        public ALFServiceClient(string endpointConfigurationName) : 
+                base(endpointConfigurationName) {
+        }
+        
+        public ALFServiceClient(string endpointConfigurationName, string remoteAddress) : 
+                base(endpointConfigurationName, remoteAddress) {
+        }
+        
+        public ALFServiceClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(endpointConfigurationName, remoteAddress) {
+        }
+        
+        public ALFServiceClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
+                base(binding, remoteAddress) {
+        }
+        
+        public SubmitLodgementResponse SubmitLodgement(SubmitLodgementRequest request) {
+            return base.Channel.SubmitLodgement(request);
+        }
+    }
+}

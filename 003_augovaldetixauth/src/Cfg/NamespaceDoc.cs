@@ -1,0 +1,9 @@
+namespace au.gov.aldetix.auth.Cfg
+{
+    /// <summary>
+    /// Cfg Namespace
+    /// </summary>
+    class NamespaceDoc
+    {
+    }
+}

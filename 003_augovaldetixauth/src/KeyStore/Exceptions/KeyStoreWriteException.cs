@@ -1,0 +1,32 @@
+using System;
+using System.Runtime.Serialization;
+using au.gov.aldetix.auth.Shared;
+
+namespace au.gov.aldetix.auth.KeyStore.Exceptions
+{
+	/// <summary>
+	/// KeyStoreWriteException class
+	/// </summary>
+	[Serializable()]
+	public class KeyStoreWriteException : KeyStoreException
+	{
+		/// <summary>
+		/// Code and description come from AldetixExceptionDetails for this type; only the message
+		/// and inner exception vary between instances.
+		/// </summary>
+		private static readonly AldetixExceptionDetails details = new AldetixExceptionDetails(typeof(KeyStoreWriteException));
+
+		public KeyStoreWriteException() : this("", null) { }
+		public KeyStoreWriteException(string message) : this(message, null) { }
+		public KeyStoreWriteException(string message, Exception innerException)
+			: base(details.Code, details.Description, message, innerException)
+		{
+		}
+
+		/// <summary>
+		/// Needed so the exception can be rebuilt by runtime serialisation.
+		/// </summary>
+		protected KeyStoreWriteException(SerializationInfo info, StreamingContext context)
+			: base(info, context) { }
+	}
+}

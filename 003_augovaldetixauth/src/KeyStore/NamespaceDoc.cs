@@ -1,0 +1,9 @@
+namespace au.gov.aldetix.auth.KeyStore
+{
+    /// <summary>
+    /// The key store class namespace.
+    /// </summary>
+    class NamespaceDoc
+    {
+    }
+}
