@@ -15,6 +15,9 @@ using Org.BouncyCastle.X509.Store;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Utilities.Encoders;
 
+using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
+using X509Extension = Org.BouncyCastle.Asn1.X509.X509Extension;
+
 
 namespace au.gov.aldetix.auth.CryptoOps
 {

@@ -9,6 +9,8 @@ using au.gov.aldetix.auth.CryptoOps;
 using au.gov.aldetix.auth.CryptoOps.Exceptions;
 using au.gov.aldetix.auth.KeyStore.Exceptions;
 
+using IncorrectPasswordException = au.gov.aldetix.auth.CryptoOps.Exceptions.IncorrectPasswordException;
+
 namespace au.gov.aldetix.auth.KeyStore
 {
     /// <summary>

@@ -254,7 +254,7 @@ namespace au.gov.aldetix.auth.KeyStore
             cscc.protectedPrivateKey = aldetixCred.ProtectedPrivateKeys.Original.ByteArray;
             cscc.publicCertificate = aldetixCred.PublicCertificate.ByteArray;
             cscc.credentialType = CredentialTypeToStoreCredentialType(aldetixCred.CredentialType).ToString();
-            if (aldetixCred.CredentialType == CredentialType.USER)
+            if (aldetixCred.CredentialType == CredentialType.UserCredential)
             {
                 AldetixCredentialImplUser aldetixUser = aldetixCred as AldetixCredentialImplUser;
                 cscc.name1 = aldetixUser.GivenNames;
