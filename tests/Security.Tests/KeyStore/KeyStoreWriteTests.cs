@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Linq;
+using au.gov.aldetix.auth.KeyStore;
+using au.gov.aldetix.auth.KeyStore.Exceptions;
+using Xunit;
+
+namespace Security.Tests.KeyStore
+{
+    public class KeyStoreWriteTests : TestBase
+    {
+        [Fact]
+        public void CreateKeyStore()
+        {
+            string path = NewPath("new.xml");
+            TorlaNo created = TorlaNo.CreateInstance(new FileInfo(path));
+            Assert.Equal(0, created.GetCredentialCount());
+            created.Save();
+
+            Assert.Equal(0, TorlaNo.GetInstance(new FileInfo(path)).GetCredentialCount());
+            Assert.Throws<KeyStoreFoundException>(() => TorlaNo.CreateInstance(new FileInfo(path)));
+        }
+
+        [Fact]
+        public void SaveAndReload()
+        {
+            string path = TestKeyStores.CreateStandard();
+            Assert.True(File.Exists(path + ".bak"));
+            TorlaNo keyStore = TorlaNo.GetInstance(new FileInfo(path));
+
+            keyStore.DeleteCredential("device1");
+            keyStore.Reload();
+            Assert.Equal(2, keyStore.GetCredentialCount());
+            Assert.False(File.Exists(path + ".lock"));
+
+            keyStore.DeleteCredential("device1");
+            keyStore.Save();
+            Assert.Equal(1, TorlaNo.GetInstance(new FileInfo(path)).GetCredentialCount());
+            Assert.Equal(1, TorlaNo.GetInstance(new FileInfo(path + ".bak")).GetCredentialCount());
+
+            File.SetLastWriteTimeUtc(path, DateTime.UtcNow.AddMinutes(1));
+            Assert.Throws<KeyStoreInvalidException>(() => keyStore.Save());
+        }
+
+        [Fact]
+        public void DeleteCredentials()
+        {
+            string path = TestKeyStores.CreateStandard();
+            TorlaNo keyStore = TorlaNo.GetInstance(new FileInfo(path));
+
+            Assert.Throws<NoSuchAliasException>(() => keyStore.DeleteCredentials(new[] { "user1", "nobody" }));
+            Assert.Equal(2, keyStore.GetCredentialCount());
+            keyStore.DeleteCredentials(new[] { "user1", "device1" });
+            Assert.Equal(0, keyStore.GetCredentialCount());
+            keyStore.Save();
+            Assert.DoesNotContain("user1", File.ReadAllText(path));
+
+            string other = TestKeyStores.CreateStandard();
+            TorlaNo store = TorlaNo.GetInstance(new FileInfo(other));
+            store.DeleteStore();
+            Assert.Equal(0, store.GetCredentialCount());
+            store.Save();
+            Assert.Equal(0, TorlaNo.GetInstance(new FileInfo(other)).GetCredentialCount());
+        }
+
+        [Fact]
+        public void CheckPasswords()
+        {
+            TorlaNo keyStore = TorlaNo.GetInstance(new FileInfo(TestKeyStores.CreateStandard()));
+            var wrong = TestKeyStores.Secure("Wrong1pass");
+
+            Assert.True(keyStore.IsCorrectPassword(TestKeyStores.Password));
+            Assert.True(keyStore.IsCorrectPassword("device1", TestKeyStores.Password));
+            Assert.False(keyStore.IsCorrectPassword("device1", wrong));
+            Assert.False(keyStore.IsCorrectPassword(wrong));
+            Assert.Throws<IncorrectPasswordException>(() => keyStore.CheckIsCorrectPassword(wrong, true));
+            Assert.Equal(2, keyStore.GetIncorrectPasswordAttempts());
+            keyStore.CheckIsCorrectPassword(TestKeyStores.Password);
+            Assert.Equal(0, keyStore.GetIncorrectPasswordAttempts());
+        }
+
+        [Fact]
+        public void ChangePassword()
+        {
+            string path = TestKeyStores.CreateStandard();
+            TorlaNo keyStore = TorlaNo.GetInstance(new FileInfo(path));
+            var newPassword = TestKeyStores.Secure("N3wPassword");
+
+            Assert.Throws<PasswordPolicyException>(() => keyStore.ChangePassword(TestKeyStores.Password, TestKeyStores.Secure("short")));
+            Assert.Throws<IncorrectPasswordException>(() => keyStore.ChangePassword(TestKeyStores.Secure("Wrong1pass"), newPassword));
+            keyStore.ChangePassword(TestKeyStores.Password, newPassword);
+            keyStore.Save();
+
+            TorlaNo reopened = TorlaNo.GetInstance(new FileInfo(path));
+            Assert.True(reopened.GetPrivateKey("user1", newPassword).HasPrivateKey);
+            Assert.Throws<IncorrectPasswordException>(() => reopened.GetPrivateKey("user1", TestKeyStores.Password));
+        }
+
+        [Fact]
+        public void CopyCredential()
+        {
+            TorlaNo source = TorlaNo.GetInstance(new FileInfo(TestKeyStores.CreateStandard()));
+            string targetPath = TestKeyStores.Create(TestKeyStores.Device("device1", "Other till", DateTime.Now.AddDays(-1), DateTime.Now.AddYears(1)));
+            TorlaNo target = TorlaNo.GetInstance(new FileInfo(targetPath));
+            var targetPassword = TestKeyStores.Password;
+            var wrong = TestKeyStores.Secure("Wrong1pass");
+
+            Assert.Throws<IncorrectSourcePasswordException>(() => source.CopyCredential("user1", wrong, target, targetPassword, false));
+            Assert.Throws<IncorrectTargetPasswordException>(() => source.CopyCredential("user1", TestKeyStores.Password, target, wrong, false));
+            Assert.Throws<CannotReplaceCredentialException>(() => source.CopyCredential("device1", TestKeyStores.Password, target, targetPassword, false));
+
+            source.CopyCredential("user1", TestKeyStores.Password, target, targetPassword, false);
+            source.CopyCredential("device1", TestKeyStores.Password, target, targetPassword, true);
+            target.Save();
+
+            TorlaNo reopened = TorlaNo.GetInstance(new FileInfo(targetPath));
+            Assert.Equal(2, reopened.GetCredentialCount());
+            Assert.True(reopened.GetPrivateKey("user1", targetPassword).HasPrivateKey);
+            Assert.Equal(source.GetPublicCertificate("device1").Thumbprint, reopened.GetPublicCertificate("device1").Thumbprint);
+        }
+
+        [Fact]
+        public void CertificatesAndFacts()
+        {
+            TorlaNo keyStore = TorlaNo.GetInstance(new FileInfo(TestKeyStores.CreateStandard()));
+
+            Assert.Contains("Jane Citizen", keyStore.GetPublicCertificate("user1").Subject);
+            Assert.Equal(2, keyStore.GetX509CertificateChain("user1").Count);
+            Assert.Contains("CN=Test CA", keyStore.GetX509CertificateChain("user1")[1].Subject);
+            Assert.True(keyStore.IsCredentialValid("user1"));
+            Assert.False(keyStore.IsCredentialValid("device1"));
+            Assert.EndsWith(".xml", keyStore.Name);
+            Assert.Equal("1.0", keyStore.Version.KeyStore);
+            Assert.Equal(20, keyStore.Salt().Length);
+            Assert.StartsWith("Name=default; Code=", keyStore.ToString());
+        }
+    }
+}
