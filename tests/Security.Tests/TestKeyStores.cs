@@ -86,21 +86,23 @@ namespace Security.Tests
             return generator.Generate(new CmsProcessableByteArray(new byte[0]), false).GetEncoded();
         }
 
-        private static CredentialRequestParameters Parameters(X509Name subject, SecureString password, DateTime notBefore, DateTime notAfter)
+        private static CredentialRequestParameters Parameters(X509Name subject, SecureString password, DateTime notBefore, DateTime notAfter, bool foreignKey)
         {
             AsymmetricCipherKeyPair keys = NewKeys();
             X509Certificate cert = Issue(subject, keys.Public, notBefore, notAfter);
             byte[] salt = Util.CreateSalt();
-            P8 key = new P8(Util.ConvertToP8(SecurePasswordOperations.EncryptPrivateKey(keys.Private, password, salt)));
+            AsymmetricKeyParameter privateKey = foreignKey ? NewKeys().Private : keys.Private;
+            P8 key = new P8(Util.ConvertToP8(SecurePasswordOperations.EncryptPrivateKey(privateKey, password, salt)));
             P7C p7c = new P7C(P7c(cert));
             return new CredentialRequestParameters(p7c, key, salt, p7c.CertificateCollection[0].NotBefore, p7c.CertificateCollection[0].NotAfter,
                 "Test Pty Ltd", cert.SerialNumber.ToString(), Util.GenerateSha1Digest(cert.GetEncoded()), null, DateTime.Now);
         }
 
-        public static AldetixCredentialImpl User(string alias, string givenNames, string familyName, DateTime notBefore, DateTime notAfter)
+        /// <param name="foreignKey">store a private key that does not belong to the certificate</param>
+        public static AldetixCredentialImpl User(string alias, string givenNames, string familyName, DateTime notBefore, DateTime notAfter, bool foreignKey = false)
         {
             X509Name subject = new X509Name("CN=" + givenNames + " " + familyName + ", O=12345678901, C=AU");
-            CredentialRequestParameters parameters = Parameters(subject, Password, notBefore, notAfter);
+            CredentialRequestParameters parameters = Parameters(subject, Password, notBefore, notAfter, foreignKey);
             return new AldetixCredentialImplUser(new AldetixCredentialInfoUser(alias, "12345678901", givenNames, familyName, "P" + alias),
                 parameters, new AldetixCredentialExtensions(null, parameters.Salt));
         }
@@ -108,7 +110,7 @@ namespace Security.Tests
         public static AldetixCredentialImpl Device(string alias, string deviceName, DateTime notBefore, DateTime notAfter)
         {
             X509Name subject = new X509Name("CN=" + deviceName + ", O=12345678901, C=AU");
-            CredentialRequestParameters parameters = Parameters(subject, Password, notBefore, notAfter);
+            CredentialRequestParameters parameters = Parameters(subject, Password, notBefore, notAfter, false);
             return new AldetixCredentialImplDevice(new AldetixCredentialInfoDevice(alias, "12345678901", deviceName),
                 parameters, new AldetixCredentialExtensions(null, parameters.Salt));
         }
