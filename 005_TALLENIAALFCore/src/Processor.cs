@@ -72,7 +72,7 @@ namespace TALLENIA.ALF.Core
             {
                 // Only user credentials carry given and family names; other credential types are
                 // skipped.
-                if (credential.CredentialType == CredentialType.AldetixUserCredential)
+                if (credential.CredentialType == CredentialType.UserCredential)
                 {
                     var userCredential = (AldetixUserCredential)credential;
                     // Exact, case-sensitive comparison; the first matching credential wins when

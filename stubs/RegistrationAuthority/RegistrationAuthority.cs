@@ -42,8 +42,8 @@ namespace RegistrationAuthority
         {
             RegistrationAuthority authority = new RegistrationAuthority();
             authority.Start(int.Parse(args[0]));
-            Console.WriteLine("Registration authority stand-in listening on http://127.0.0.1:" + args[0] + "/ (Enter stops it)");
-            Console.ReadLine();
+            Console.WriteLine("Registration authority stand-in listening on http://127.0.0.1:" + args[0] + "/ (Ctrl+C stops it)");
+            System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
         }
 
         public void Start(int port)
