@@ -135,7 +135,7 @@ namespace ALF.TestHarness
             // name both match exactly, case-sensitive, wins.
             foreach(AldetixCredential credential in credentials)
             {
-                if(credential.CredentialType == CredentialType.User)
+                if(credential.CredentialType == CredentialType.UserCredential)
                 {
                     var user = (AldetixUserCredential)credential;
                     if(user.GivenNames == firstName && user.FamilyName == surname)

@@ -9,14 +9,33 @@ namespace Security.Tests.Programs
     /// The console client (004) with the core library (005), on the sample keystore and lodgement
     /// in stubs/SampleInput, against the lodgement service stand-in.
     /// </summary>
-    public class ClientTests : TestBase
+    public class ClientTests : ConsoleProgramTests
     {
-        private const string Bin = "004_TALLENIAALFClient/bin/Debug/net48";
-        private const string Exe = "TALLENIA.ALF.Client.exe";
+        public ClientTests() : base("004_TALLENIAALFClient/bin/Debug/net48", "TALLENIA.ALF.Client.exe") { }
+    }
 
-        private static string Run(string password, params string[] settings)
+    /// <summary>
+    /// The console test harness (002), on its own classes, in the same way.
+    /// </summary>
+    public class TestHarnessTests : ConsoleProgramTests
+    {
+        public TestHarnessTests() : base("002_ALFTestHarness/bin/Debug/net48", "ALF.TestHarness.exe") { }
+    }
+
+    public abstract class ConsoleProgramTests : TestBase
+    {
+        private readonly string _bin;
+        private readonly string _exe;
+
+        protected ConsoleProgramTests(string bin, string exe)
         {
-            return ConsoleProgram.Run(Bin, Exe, password, settings);
+            _bin = bin;
+            _exe = exe;
+        }
+
+        private string Run(string password, params string[] settings)
+        {
+            return ConsoleProgram.Run(_bin, _exe, password, settings);
         }
 
         internal static void AssertSignatureVerifies(string signedFile)
@@ -35,6 +54,7 @@ namespace Security.Tests.Programs
             string output = Run("Passw0rd!", "SignedXMLFile", signed);
 
             Assert.Contains("Successfully processed the request. Response Correlation Id: [", output);
+            Assert.DoesNotContain("00000000-0000-0000-0000-000000000000", output);
             AssertSignatureVerifies(signed);
         }
 
