@@ -130,7 +130,7 @@ namespace ALFService
             XmlNodeList signatures = doc.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl);
             if (signatures.Count != 1)
             {
-                throw Fault("The payload has no XML signature.");
+                throw Fault("The payload must hold one XML signature.");
             }
             SignedXml signedXml = new SignedXml(doc);
             signedXml.LoadXml((XmlElement)signatures[0]);

@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Xml;
@@ -16,17 +14,9 @@ namespace Security.Tests.Programs
     internal static class ConsoleProgram
     {
         public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
-        public static readonly int ServicePort = FreePort();
+        /// <summary>The lodgement service stand-in's port, as the tests' App.config names it.</summary>
+        public const int ServicePort = 48480;
         private static readonly object Started = ALFService.LodgementService.Start(ServicePort);
-
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
 
         /// <param name="binFolder">the program's build output, relative to the repository root</param>
         /// <param name="settings">appSettings to change; a null value removes the setting</param>

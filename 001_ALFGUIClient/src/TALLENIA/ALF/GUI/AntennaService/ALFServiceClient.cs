@@ -1,4 +1,6 @@
-namespace ALF_GUI_Client.CALVETO {
+namespace TALLENIA.ALF.GUI.AntennaService {
+    using Microsoft.IdentityModel.Protocols.WSTrust;
+
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public class ALFServiceClient : System.ServiceModel.ClientBase<IALFService>, IALFService {
@@ -7,11 +9,11 @@ namespace ALF_GUI_Client.CALVETO {
 
         public ALFServiceClient(System.Security.Cryptography.X509Certificates.X509Certificate2 certificate) {
             _certificate = certificate;
-            _token = ALF_GUI_Client.Security.SecurityTokenManager.GetSecurityToken(_certificate);
+            _token = TALLENIA.ALF.Core.Security.SecurityTokenManager.GetSecurityToken(_certificate);
         }
 
         protected override IALFService CreateChannel() {
-            System.ServiceModel.ChannelFactory<IALFService> channelFactory = new System.ServiceModel.ChannelFactory<IALFService>("ALFService1");
+            System.ServiceModel.ChannelFactory<IALFService> channelFactory = new System.ServiceModel.ChannelFactory<IALFService>("AntennaService");
             channelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.ChainTrust;
             Microsoft.IdentityModel.Protocols.WSTrust.ChannelFactoryOperations.ConfigureChannelFactory(channelFactory);
             channelFactory.Credentials.SupportInteractive = false;

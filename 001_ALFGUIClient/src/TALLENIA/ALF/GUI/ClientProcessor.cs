@@ -11,9 +11,9 @@ using System.ServiceModel.Security;
 using au.gov.aldetix.auth.KeyStore;
 using System.Security;
 
-namespace ALF_GUI_Client.ALFService
+namespace TALLENIA.ALF.GUI
 {
-    public class TestHarnessProcessor
+    public class ClientProcessor
     {
         public Guid ProcessFile(string signedXmlFileName, string emailAddress, string oneTimeToken, X509Certificate2 certificate, string endpoint)
         {
@@ -25,7 +25,7 @@ namespace ALF_GUI_Client.ALFService
             {
                 // The proxy is disposed when the using block ends, including on the early return
                 // and when the call throws.
-                using (ALF_GUI_Client.AntennaService.ALFServiceClient proxy = new ALF_GUI_Client.AntennaService.ALFServiceClient(certificate))
+                using (TALLENIA.ALF.GUI.AntennaService.ALFServiceClient proxy = new TALLENIA.ALF.GUI.AntennaService.ALFServiceClient(certificate))
                 {
                     string xmlString = File.ReadAllText(signedXmlFileName);
                     // With PreserveWhitespace off, whitespace-only nodes are dropped on load. The
@@ -35,7 +35,7 @@ namespace ALF_GUI_Client.ALFService
                     XmlReader reader = XmlReader.Create(new StringReader(xmlString));
                     signedXmlDoc.Load(reader);
 
-                    var message = new ALF_GUI_Client.AntennaService.SubmitLodgementRequest ()
+                    var message = new TALLENIA.ALF.GUI.AntennaService.SubmitLodgementRequest ()
                     {
                         EmailAddress = emailAddress,
                         Payload = Encoding.UTF8.GetBytes(signedXmlDoc.OuterXml),
@@ -44,87 +44,87 @@ namespace ALF_GUI_Client.ALFService
 
                     // A service fault or a transport failure surfaces from here as an exception;
                     // no correlation id is returned in that case.
-                    ALF_GUI_Client.AntennaService.SubmitLodgementResponse results = proxy.SubmitLodgement(message);
+                    TALLENIA.ALF.GUI.AntennaService.SubmitLodgementResponse results = proxy.SubmitLodgement(message);
                     return results.CorrelationId;
                 }
             }
             else if (endpoint.Contains("Site"))
             {
-                using (ALF_GUI_Client.SiteReference.ALFServiceClient proxy = new ALF_GUI_Client.SiteReference.ALFServiceClient(certificate))
+                using (TALLENIA.ALF.GUI.SiteReference.ALFServiceClient proxy = new TALLENIA.ALF.GUI.SiteReference.ALFServiceClient(certificate))
                 {
                     string xmlString = File.ReadAllText(signedXmlFileName);
                     XmlDocument signedXmlDoc = new XmlDocument {PreserveWhitespace = false};
                     XmlReader reader = XmlReader.Create(new StringReader(xmlString));
                     signedXmlDoc.Load(reader);
 
-                    var message = new ALF_GUI_Client.SiteReference.SubmitLodgementRequest()
+                    var message = new TALLENIA.ALF.GUI.SiteReference.SubmitLodgementRequest()
                     {
                         EmailAddress = emailAddress,
                         Payload = Encoding.UTF8.GetBytes(signedXmlDoc.OuterXml),
                         OneTimeToken = oneTimeToken
                     };
 
-                    ALF_GUI_Client.SiteReference.SubmitLodgementResponse results = proxy.SubmitLodgement(message);
+                    TALLENIA.ALF.GUI.SiteReference.SubmitLodgementResponse results = proxy.SubmitLodgement(message);
                     return results.CorrelationId;
                 }
         }
             else if (endpoint.Contains("CALVETO"))
             {
-                using (ALF_GUI_Client.CALVETO.ALFServiceClient proxy = new ALF_GUI_Client.CALVETO.ALFServiceClient(certificate))
+                using (TALLENIA.ALF.GUI.CALVETO.ALFServiceClient proxy = new TALLENIA.ALF.GUI.CALVETO.ALFServiceClient(certificate))
                 {
                     string xmlString = File.ReadAllText(signedXmlFileName);
                     XmlDocument signedXmlDoc = new XmlDocument {PreserveWhitespace = false};
                     XmlReader reader = XmlReader.Create(new StringReader(xmlString));
                     signedXmlDoc.Load(reader);
 
-                    var message = new ALF_GUI_Client.CALVETO.SubmitLodgementRequest()
+                    var message = new TALLENIA.ALF.GUI.CALVETO.SubmitLodgementRequest()
                     {
                         EmailAddress = emailAddress,
                         Payload = Encoding.UTF8.GetBytes(signedXmlDoc.OuterXml),
                         OneTimeToken = oneTimeToken
                     };
 
-                    ALF_GUI_Client.CALVETO.SubmitLodgementResponse results = proxy.SubmitLodgement(message);
+                    TALLENIA.ALF.GUI.CALVETO.SubmitLodgementResponse results = proxy.SubmitLodgement(message);
                     return results.CorrelationId;
                 }
             }
                 else if (endpoint.Contains("DeviceRego1.0"))
             {
-                using (ALF_GUI_Client.DeviceRego10.ALFServiceClient proxy = new ALF_GUI_Client.DeviceRego10.ALFServiceClient(certificate))
+                using (TALLENIA.ALF.GUI.DeviceRego10.ALFServiceClient proxy = new TALLENIA.ALF.GUI.DeviceRego10.ALFServiceClient(certificate))
                 {
                     string xmlString = File.ReadAllText(signedXmlFileName);
                     XmlDocument signedXmlDoc = new XmlDocument {PreserveWhitespace = false};
                     XmlReader reader = XmlReader.Create(new StringReader(xmlString));
                     signedXmlDoc.Load(reader);
 
-                    var message = new ALF_GUI_Client.DeviceRego10.SubmitLodgementRequest()
+                    var message = new TALLENIA.ALF.GUI.DeviceRego10.SubmitLodgementRequest()
                     {
                         EmailAddress = emailAddress,
                         Payload = Encoding.UTF8.GetBytes(signedXmlDoc.OuterXml),
                         OneTimeToken = oneTimeToken
                     };
 
-                    ALF_GUI_Client.DeviceRego10.SubmitLodgementResponse results = proxy.SubmitLodgement(message);
+                    TALLENIA.ALF.GUI.DeviceRego10.SubmitLodgementResponse results = proxy.SubmitLodgement(message);
                     return results.CorrelationId;
                 }
             }
             else if (endpoint.Contains("PTS 900 Station"))
             {
-                using (ALF_GUI_Client.PTS900StationRegistration.ALFServiceClient proxy = new ALF_GUI_Client.PTS900StationRegistration.ALFServiceClient(certificate))
+                using (TALLENIA.ALF.GUI.PTS900StationRegistration.ALFServiceClient proxy = new TALLENIA.ALF.GUI.PTS900StationRegistration.ALFServiceClient(certificate))
                 {
                     string xmlString = File.ReadAllText(signedXmlFileName);
                     XmlDocument signedXmlDoc = new XmlDocument {PreserveWhitespace = false};
                     XmlReader reader = XmlReader.Create(new StringReader(xmlString));
                     signedXmlDoc.Load(reader);
 
-                    var message = new ALF_GUI_Client.PTS900StationRegistration.SubmitLodgementRequest()
+                    var message = new TALLENIA.ALF.GUI.PTS900StationRegistration.SubmitLodgementRequest()
                     {
                         EmailAddress = emailAddress,
                         Payload = Encoding.UTF8.GetBytes(signedXmlDoc.OuterXml),
                         OneTimeToken = oneTimeToken
                     };
 
-                    ALF_GUI_Client.PTS900StationRegistration.SubmitLodgementResponse results = proxy.SubmitLodgement(message);
+                    TALLENIA.ALF.GUI.PTS900StationRegistration.SubmitLodgementResponse results = proxy.SubmitLodgement(message);
                     return results.CorrelationId;
                 }
             }
@@ -203,7 +203,7 @@ namespace ALF_GUI_Client.ALFService
             {
                 // Only user credentials are considered. The type check makes the cast on the next
                 // line valid.
-                if (cred.CredentialType == CredentialType.User)
+                if (cred.CredentialType == CredentialType.UserCredential)
                 {
                     var usercred = (AldetixUserCredential)cred;
                     if (usercred.GivenNames == firstName && usercred.FamilyName == surname)
