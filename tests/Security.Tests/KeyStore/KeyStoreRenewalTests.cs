@@ -68,6 +68,13 @@ namespace Security.Tests.KeyStore
             Assert.True(keyStore.IsReadyForRenewal("soon"));
             Assert.False(keyStore.IsReadyForRenewal("later"));
             Assert.False(keyStore.IsReadyForRenewal("device1"));
+
+            string path = TestKeyStores.Create(TestKeyStores.User("edge", "Ed", "Edge", DateTime.Now.AddDays(-1), DateTime.Now.AddMonths(14).AddDays(10)));
+            AldetixConfig config = new AldetixConfig(path);
+            config.Current.expireTimeMonths = 1;
+            Assert.False(TorlaNo.GetInstance(config).IsReadyForRenewal("edge"));
+            config.Current.expireTimeDays = 11;
+            Assert.True(TorlaNo.GetInstance(config).IsReadyForRenewal("edge"));
         }
 
         [Fact]

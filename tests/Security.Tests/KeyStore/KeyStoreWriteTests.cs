@@ -43,6 +43,23 @@ namespace Security.Tests.KeyStore
         }
 
         [Fact]
+        public void HeldLockStopsSaveAfterItsTimeout()
+        {
+            string path = TestKeyStores.CreateStandard();
+            AldetixConfig config = new AldetixConfig(path);
+            config.Current.AldetixSerializer.Transporter.lockTimeoutSeconds = 1;
+            config.Current.AldetixSerializer.Transporter.lockRetryCount = 0;
+            TorlaNo keyStore = TorlaNo.GetInstance(config);
+
+            File.WriteAllText(path + ".lock", "");
+            DateTime start = DateTime.UtcNow;
+            Assert.Throws<KeyStoreLockException>(() => keyStore.Save());
+            Assert.InRange((DateTime.UtcNow - start).TotalSeconds, 1, 10);
+            File.Delete(path + ".lock");
+            keyStore.Save();
+        }
+
+        [Fact]
         public void DeleteCredentials()
         {
             string path = TestKeyStores.CreateStandard();
