@@ -125,12 +125,12 @@ namespace ALFService
             }
             catch (XmlException e)
             {
-                throw Fault("The payload is not XML: " + e.Message);
+                throw new ArgumentException("The payload is not XML: " + e.Message);
             }
             XmlNodeList signatures = doc.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl);
             if (signatures.Count != 1)
             {
-                throw Fault("The payload must hold one XML signature.");
+                throw new ArgumentException("The payload must hold one XML signature.");
             }
             SignedXml signedXml = new SignedXml(doc);
             signedXml.LoadXml((XmlElement)signatures[0]);
@@ -145,18 +145,13 @@ namespace ALFService
             }
             if (certificate == null)
             {
-                throw Fault("The payload's signature has no certificate in its KeyInfo.");
+                throw new ArgumentException("The payload's signature has no certificate in its KeyInfo.");
             }
             if (!signedXml.CheckSignature(certificate, true))
             {
-                throw Fault("The payload's signature does not verify.");
+                throw new ArgumentException("The payload's signature does not verify.");
             }
             return certificate.Subject;
-        }
-
-        private static ArgumentException Fault(string message)
-        {
-            return new ArgumentException(message);
         }
 
         public bool HandleError(Exception error)

@@ -81,7 +81,7 @@ namespace RegistrationAuthority
             foreach (XmlElement request in doc.GetElementsByTagName("request"))
             {
                 string id = request.GetAttribute("id");
-                answer.Append("<response id=\"").Append(SecurityElement(id)).Append("\">");
+                answer.Append("<response id=\"").Append(Escape(id)).Append("\">");
                 try
                 {
                     answer.Append(Renew(request["cmsB64"].InnerText));
@@ -89,7 +89,7 @@ namespace RegistrationAuthority
                 catch (Exception e)
                 {
                     answer.Append("<error><errorId>RA0001</errorId><errorMessage>")
-                        .Append(SecurityElement("The request cannot be verified: " + e.Message))
+                        .Append(Escape("The request cannot be verified: " + e.Message))
                         .Append("</errorMessage></error>");
                 }
                 answer.Append("</response>");
@@ -132,7 +132,7 @@ namespace RegistrationAuthority
 
             return "<data><p7cB64>" + Base64.ToBase64String(p7c) + "</p7cB64>" +
                 "<fingerprint>" + Hex.ToHexString(DigestUtilities.CalculateDigest("SHA1", cert.GetEncoded())) + "</fingerprint>" +
-                "<legalName>" + SecurityElement(legalName) + "</legalName></data>";
+                "<legalName>" + Escape(legalName) + "</legalName></data>";
         }
 
         private X509Certificate Issue(X509Name subject, AsymmetricKeyParameter publicKey, DateTime notAfter)
@@ -148,7 +148,7 @@ namespace RegistrationAuthority
             return generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", _caKeys.Private));
         }
 
-        private static string SecurityElement(string text)
+        private static string Escape(string text)
         {
             return System.Security.SecurityElement.Escape(text);
         }

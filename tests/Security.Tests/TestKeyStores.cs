@@ -66,7 +66,7 @@ namespace Security.Tests
             return generator.GenerateKeyPair();
         }
 
-        public static X509Certificate Issue(X509Name subject, AsymmetricKeyParameter publicKey, DateTime notBefore, DateTime notAfter)
+        private static X509Certificate Issue(X509Name subject, AsymmetricKeyParameter publicKey, DateTime notBefore, DateTime notAfter)
         {
             X509V3CertificateGenerator generator = new X509V3CertificateGenerator();
             generator.SetSerialNumber(BigInteger.ValueOf(++_serial));
