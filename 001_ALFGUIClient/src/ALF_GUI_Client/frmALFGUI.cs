@@ -5,6 +5,8 @@ using System.Linq;
 using System.Windows.Forms;
 using ALF_GUI_Client.ALFService;
 using System.Security;
+using System.Security.Cryptography;
+using System.Text;
 using au.gov.aldetix.auth.KeyStore.Exceptions;
 
 namespace ALF_GUI_Client
@@ -20,10 +22,9 @@ namespace ALF_GUI_Client
         {
             openFileDialog1.Multiselect = false;
             openFileDialog1.DefaultExt = "xml";
-            openFileDialog1.ShowDialog();
-            // The designer sets FileName to "openFileDialog1". If that value is still there, no
-            // file has been chosen yet, so the text box is left as it was.
-            if (openFileDialog1.FileName != "openFileDialog1")
+            // The designer sets FileName to "openFileDialog1". If that value is still there, or the
+            // dialog is cancelled, no file has been chosen, so the text box is left as it was.
+            if (openFileDialog1.ShowDialog() == DialogResult.OK && openFileDialog1.FileName != "openFileDialog1")
             {
                 txtXMLFile.Text = openFileDialog1.FileName;
             }
@@ -124,6 +125,8 @@ namespace ALF_GUI_Client
             }
 
             picLoader.Visible = true;
+            // One submission at a time: the button is enabled again when this one completes.
+            btnSubmit.Enabled = false;
             // GetCertificate takes the password as a SecureString, so it is filled one character
             // at a time from the text box.
             SecureString s = new SecureString();
@@ -170,6 +173,7 @@ namespace ALF_GUI_Client
                 // RunWorkerCompleted is raised on the UI thread, because RunWorkerAsync was called
                 // from it, so controls can be updated here.
                 picLoader.Visible = false;
+                btnSubmit.Enabled = true;
 
                 //if all goes well, we want to print out the Request UUID
                 if (g != Guid.Empty)
@@ -311,17 +315,16 @@ namespace ALF_GUI_Client
             txtSignedFile.Text = Properties.Settings.Default["SignedXMLFile"].ToString();
             txtEmail.Text = Properties.Settings.Default["Email"].ToString();
             txtABRP.Text = Properties.Settings.Default["ABRP"].ToString();
-            txtPassword.Text = Properties.Settings.Default["Password"].ToString();
+            txtPassword.Text = UnprotectPassword(Properties.Settings.Default["Password"].ToString());
         }
 
         private void btnKeystore_Click(object sender, EventArgs e)
         {
             openFileDialog1.Multiselect = false;
             openFileDialog1.DefaultExt = "xml";
-            openFileDialog1.ShowDialog();
             // Same check as in btnInputXML_Click, because both buttons share openFileDialog1 and
-            // its initial FileName.
-            if (openFileDialog1.FileName != "openFileDialog1")
+            // its FileName: a cancel here must not take the path last picked for the input XML.
+            if (openFileDialog1.ShowDialog() == DialogResult.OK && openFileDialog1.FileName != "openFileDialog1")
             {
                 txtKeystore.Text = openFileDialog1.FileName;
             }
@@ -334,9 +337,33 @@ namespace ALF_GUI_Client
             Properties.Settings.Default["SignedXMLFile"] = txtSignedFile.Text;
             Properties.Settings.Default["Email"] = txtEmail.Text;
             Properties.Settings.Default["ABRP"] = txtABRP.Text;
-            Properties.Settings.Default["Password"] = txtPassword.Text;
+            Properties.Settings.Default["Password"] = ProtectPassword(txtPassword.Text);
             // Without Save the assignments above last only for this session.
             Properties.Settings.Default.Save();
+        }
+
+        /// <summary>
+        /// The saved password is encrypted for the current user (DPAPI), never kept as plain text.
+        /// </summary>
+        private static string ProtectPassword(string password)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser));
+        }
+
+        /// <summary>
+        /// A saved value that does not decrypt for this user (an older plain-text one, say) gives
+        /// an empty password field.
+        /// </summary>
+        private static string UnprotectPassword(string saved)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(saved), null, DataProtectionScope.CurrentUser));
+            }
+            catch
+            {
+                return string.Empty;
+            }
         }
 
         private void cmbEndpoint_SelectedIndexChanged(object sender, EventArgs e)

@@ -125,12 +125,14 @@ namespace Security.Tests.Programs
                 form.Close();
             });
             Settings.Reload();
+            Assert.NotEqual(TestKeyStores.PasswordText, Settings["Password"]);
 
             OnUiThread(() =>
             {
                 Form form = OpenForm();
                 Assert.Equal("lodgement-to-keep.xml", Text(form, "txtXMLFile").Text);
                 Assert.Equal("sample1", Text(form, "txtABRP").Text);
+                Assert.Equal(TestKeyStores.PasswordText, Text(form, "txtPassword").Text);
                 form.Close();
             });
         }
@@ -187,6 +189,28 @@ namespace Security.Tests.Programs
             {
                 Console.SetOut(console);
             }
+        }
+
+        [Fact]
+        public void ClientMadeForAnEndpointSendsThere()
+        {
+            TextWriter console = Console.Out;
+            StringWriter service = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(service));
+            try
+            {
+                using (var proxy = new TALLENIA.ALF.GUI.CALVETO.ALFServiceClient("ALFService1", "http://127.0.0.1:" + ConsoleProgram.ServicePort + "/GUI/SiteReference"))
+                {
+                    var request = new TALLENIA.ALF.GUI.CALVETO.SubmitLodgementRequest { EmailAddress = "", Payload = File.ReadAllBytes(Path.Combine(Sample, "lodgement.xml")) };
+                    // the stand-in answers a fault in the SiteReference namespace, which this client cannot read
+                    Assert.ThrowsAny<Exception>(() => proxy.SubmitLodgement(request));
+                }
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("Lodgement at /GUI/SiteReference refused: The email address is empty.", service.ToString());
         }
 
         [Fact]

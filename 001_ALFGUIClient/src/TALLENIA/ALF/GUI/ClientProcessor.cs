@@ -154,7 +154,7 @@ namespace TALLENIA.ALF.GUI
 
         /// <summary>
         /// Reads a password from the console without echoing it, showing one asterisk per key.
-        /// Enter ends input and is not stored.
+        /// Enter ends input and is not stored; Backspace takes back the last character.
         /// </summary>
         public SecureString GetSecureString()
         {
@@ -162,8 +162,17 @@ namespace TALLENIA.ALF.GUI
             char nextLetter;
             do
             {
-                nextLetter = Console.ReadKey(true).KeyChar;
-                if (nextLetter != '\r')
+                ConsoleKeyInfo keyInfo = Console.ReadKey(true);
+                nextLetter = keyInfo.KeyChar;
+                if (keyInfo.Key == ConsoleKey.Backspace)
+                {
+                    if (password.Length > 0)
+                    {
+                        password.RemoveAt(password.Length - 1);
+                        Console.Write("\b \b");
+                    }
+                }
+                else if (nextLetter != '\r')
                 {
                     // Every key character other than carriage return is appended exactly as typed.
                     password.AppendChar(nextLetter);

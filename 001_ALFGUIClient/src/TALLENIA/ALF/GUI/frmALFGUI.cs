@@ -6,7 +6,9 @@ using System.ComponentModel;
 using System.Net.Mail;
 using System.Windows.Forms;
 using System.Security;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using TALLENIA.ALF.GUI.Properties;
 using TALLENIA.ALF.Core;
 using System.Security.Policy;
@@ -29,11 +31,9 @@ namespace TALLENIA.ALF.GUI
         {
             openFileDialog1.Multiselect = false;
             openFileDialog1.DefaultExt = "xml";
-            openFileDialog1.ShowDialog();
             // "openFileDialog1" is the designer default FileName, so the path is only taken after
-            // a real file has been picked. Once a file is chosen, FileName keeps that path, so a
-            // later cancel still passes this check and reapplies it.
-            if (openFileDialog1.FileName != ("openFileDialog1"))
+            // a real file has been picked. A cancelled dialog leaves the field as it was.
+            if (openFileDialog1.ShowDialog() == DialogResult.OK && openFileDialog1.FileName != ("openFileDialog1"))
             {
                 txtXMLFile.Text = openFileDialog1.FileName;
             }
@@ -119,6 +119,8 @@ namespace TALLENIA.ALF.GUI
                 // The loader is hidden again only in RunWorkerCompleted, which runs on the UI
                 // thread after both success and failure.
                 picLoader.Visible = true;
+                // One submission at a time: the button is enabled again when this one completes.
+                btnSubmit.Enabled = false;
 
                 SecureString secSTR = new SecureString();
                 Array.ForEach(txtPassword.Text.ToArray(), secSTR.AppendChar); // Convert your string into SecureString by appending the array of chars to the SecureString instance reference.
@@ -158,6 +160,7 @@ namespace TALLENIA.ALF.GUI
                     // An exception in DoWork does not escape. BackgroundWorker captures it in
                     // e2.Error, so both the ID and the error are examined here.
                     picLoader.Visible = false;
+                    btnSubmit.Enabled = true;
 
                     if (guid != Guid.Empty)
                     {
@@ -271,17 +274,17 @@ namespace TALLENIA.ALF.GUI
             txtSignedFile.Text = Settings.Default["SignedXMLFile"].ToString();
             txtEmail.Text = Settings.Default["Email"].ToString();
             txtABRP.Text = Settings.Default["ABRP"].ToString();
-            txtPassword.Text = Settings.Default["Password"].ToString();
+            txtPassword.Text = UnprotectPassword(Settings.Default["Password"].ToString());
         }
 
         private void btnKeystore_Click(object sender, EventArgs e)
         {
             openFileDialog1.Multiselect = false;
             // This reuses the input-XML dialog with the same "xml" default extension, so the last
-            // path picked in either browser becomes the dialog's FileName.
+            // path picked in either browser becomes the dialog's FileName; it is taken only when
+            // this dialog is confirmed.
             openFileDialog1.DefaultExt = "xml";
-            openFileDialog1.ShowDialog();
-            if (openFileDialog1.FileName != ("openFileDialog1"))
+            if (openFileDialog1.ShowDialog() == DialogResult.OK && openFileDialog1.FileName != ("openFileDialog1"))
             {
                 txtKeystore.Text = openFileDialog1.FileName;
             }
@@ -289,7 +292,7 @@ namespace TALLENIA.ALF.GUI
 
         /// <summary>
         /// Saves the current field values as defaults for the next launch, including the password
-        /// as plain text in user settings. The endpoint and the one-time token are not saved.
+        /// encrypted for the current user. The endpoint and the one-time token are not saved.
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
@@ -298,8 +301,32 @@ namespace TALLENIA.ALF.GUI
             Settings.Default["SignedXMLFile"] = txtSignedFile.Text;
             Settings.Default["Email"] = txtEmail.Text;
             Settings.Default["ABRP"] = txtABRP.Text;
-            Settings.Default["Password"] = txtPassword.Text;
+            Settings.Default["Password"] = ProtectPassword(txtPassword.Text);
             Settings.Default.Save();
+        }
+
+        /// <summary>
+        /// The saved password is encrypted for the current user (DPAPI), never kept as plain text.
+        /// </summary>
+        private static string ProtectPassword(string password)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser));
+        }
+
+        /// <summary>
+        /// A saved value that does not decrypt for this user (an older plain-text one, say) gives
+        /// an empty password field.
+        /// </summary>
+        private static string UnprotectPassword(string saved)
+        {
+            try
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(saved), null, DataProtectionScope.CurrentUser));
+            }
+            catch
+            {
+                return string.Empty;
+            }
         }
 
         private void cmbEndpoint_SelectedIndexChanged(object sender, EventArgs e)

@@ -13,6 +13,9 @@ namespace TALLENIA.ALF.GUI.AntennaService {
         }
 
         protected override IALFService CreateChannel() {
+            // A client made without a certificate has no issued token: its channel comes from the
+            // endpoint it was made with.
+            if (_token == null) return base.CreateChannel();
             System.ServiceModel.ChannelFactory<IALFService> channelFactory = new System.ServiceModel.ChannelFactory<IALFService>("AntennaService");
             channelFactory.Credentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.ChainTrust;
             Microsoft.IdentityModel.Protocols.WSTrust.ChannelFactoryOperations.ConfigureChannelFactory(channelFactory);
