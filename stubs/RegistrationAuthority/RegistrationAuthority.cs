@@ -138,8 +138,8 @@ namespace RegistrationAuthority
         private X509Certificate Issue(X509Name subject, AsymmetricKeyParameter publicKey, DateTime notAfter)
         {
             X509V3CertificateGenerator generator = new X509V3CertificateGenerator();
-            // a positive serial number that fits an Int64
-            generator.SetSerialNumber(BigInteger.ValueOf(_random.NextLong() & long.MaxValue));
+            // a positive 128-bit serial number, as CAs commonly issue
+            generator.SetSerialNumber(new BigInteger(128, _random));
             generator.SetIssuerDN(_caCert == null ? subject : _caCert.SubjectDN);
             generator.SetSubjectDN(subject);
             generator.SetNotBefore(DateTime.UtcNow.AddMinutes(-5));

@@ -29,9 +29,9 @@ namespace au.gov.aldetix.auth.CryptoOps
             // and the old key is never reused.
             RsaKeyPairGenerator kg = new RsaKeyPairGenerator();
             SecureRandom sr = new SecureRandom();
-            // The 1024 is the RSA modulus size in bits, and the random source supplies the key
+            // The 2048 is the RSA modulus size in bits, and the random source supplies the key
             // material.
-            KeyGenerationParameters param = new KeyGenerationParameters(sr, 1024);
+            KeyGenerationParameters param = new KeyGenerationParameters(sr, 2048);
 
             kg.Init(param);
 
@@ -128,7 +128,7 @@ namespace au.gov.aldetix.auth.CryptoOps
 
             // The request is signed with the new private key, which proves possession of the key
             // named in the request.
-            Pkcs10CertificationRequest certReq = new Pkcs10CertificationRequest("SHA1withRSA", x509Principle, kp.Public, derSet, kp.Private);
+            Pkcs10CertificationRequest certReq = new Pkcs10CertificationRequest("SHA256withRSA", x509Principle, kp.Public, derSet, kp.Private);
 
             EncryptedPrivateKeyInfo protectedPrivateKey = SecurePasswordOperations.EncryptPrivateKey(kp.Private, password, salt);
 
@@ -195,7 +195,7 @@ namespace au.gov.aldetix.auth.CryptoOps
 
             CmsSignedDataGenerator gen = new CmsSignedDataGenerator();
 
-            gen.AddSigner(key, principleCert, CmsSignedDataGenerator.DigestSha1);
+            gen.AddSigner(key, principleCert, CmsSignedDataGenerator.DigestSha256);
             gen.AddCertificates(storeCert);
 
             // Passing true embeds the request bytes in the SignedData, so the message is not

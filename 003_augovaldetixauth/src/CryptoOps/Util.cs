@@ -388,9 +388,10 @@ namespace au.gov.aldetix.auth.CryptoOps
             X509Certificate2 cert = p7cCertChain[0];
             responseData.NotBefore = cert.NotBefore;
             responseData.NotAfter = cert.NotAfter;
-            var serialNumber = Int64.Parse(cert.SerialNumber, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture);
+            // The hex serial can be longer than 8 bytes, so it is read as a non-negative big integer.
+            var serialNumber = new Org.BouncyCastle.Math.BigInteger(cert.SerialNumber, 16);
 
-            responseData.SerialNumber = serialNumber.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            responseData.SerialNumber = serialNumber.ToString();
         }
 
         public static void FileDump(string filename, byte[] bytes)

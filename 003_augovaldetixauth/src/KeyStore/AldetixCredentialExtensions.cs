@@ -368,7 +368,7 @@ namespace au.gov.aldetix.auth.KeyStore
 
             if (nodeList.Count > 1)
             {
-                _log.Error(CultureInfo.CurrentCulture, m => m("Found multiple ", elementName, " elements, where there should only be one. Using the first one in the list"));
+                _log.Error(CultureInfo.CurrentCulture, m => m("Found multiple {0} elements, where there should only be one. Using the first one in the list", elementName));
             }
 
             XmlElement xe = (XmlElement)nodeList.Item(0);
@@ -465,6 +465,12 @@ namespace au.gov.aldetix.auth.KeyStore
         /// <returns></returns>
         public XmlElement ConvertToXmlElement()
         {
+            // Previous keys are written from the dictionary alone, so a previousKeyType written by
+            // an earlier call is taken out first.
+            XmlNodeList written = _element.GetElementsByTagName(PREVIOUS_KEY_TYPE_ELEMENT_NAME, NAMESPACE_URI);
+            while (written.Count > 0)
+                written.Item(0).ParentNode.RemoveChild(written.Item(0));
+
             // With no previous keys, any other extensions are returned unchanged; null is returned
             // when there is nothing to write at all.
             if (_previousKeys.Count == 0)
@@ -507,8 +513,7 @@ namespace au.gov.aldetix.auth.KeyStore
                 previousKeyTypeEl.AppendChild(previousKeyEl);
             }
 
-            // The element is changed in place, so calling this twice without reloading appends a
-            // second previousKeyType.
+            // The element is changed in place; the previousKeyType removed above is replaced.
             _element.AppendChild(previousKeyTypeEl);
             return _element;
         }

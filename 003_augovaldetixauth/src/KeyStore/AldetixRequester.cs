@@ -302,10 +302,13 @@ namespace au.gov.aldetix.auth.KeyStore
             // as a RenewalException.
             if (request == null)
             {
-                if (string.IsNullOrEmpty(rd.Alias))
-                    request = _aldetixCredentialRequestCollection[rd.ID];
-                else
-                    request = _aldetixCredentialRequestCollection[rd.Alias];
+                lock (_syncRoot)
+                {
+                    if (string.IsNullOrEmpty(rd.Alias))
+                        request = _aldetixCredentialRequestCollection[rd.ID];
+                    else
+                        request = _aldetixCredentialRequestCollection[rd.Alias];
+                }
             }
             request.Status = AldetixCredentialRequest.eStatus.Received;
 
@@ -361,7 +364,11 @@ namespace au.gov.aldetix.auth.KeyStore
 
                 foreach (string alias in requests)
                 {
-                    AldetixCredentialRequest request = _aldetixCredentialRequestCollection[alias];
+                    AldetixCredentialRequest request;
+                    lock (_syncRoot)
+                    {
+                        request = _aldetixCredentialRequestCollection[alias];
+                    }
                     switch (request.Status)
                     {
                         case AldetixCredentialRequest.eStatus.New: SendRequest(request); break;
@@ -407,7 +414,11 @@ namespace au.gov.aldetix.auth.KeyStore
 
                 foreach (string alias in requests)
                 {
-                    AldetixCredentialRequest request = _aldetixCredentialRequestCollection[alias];
+                    AldetixCredentialRequest request;
+                    lock (_syncRoot)
+                    {
+                        request = _aldetixCredentialRequestCollection[alias];
+                    }
                     switch (request.Status)
                     {
                         // Only requests in Processed become PendingSave; they are removed from the
@@ -453,18 +464,18 @@ namespace au.gov.aldetix.auth.KeyStore
             {
                 keys = new string[_aldetixCredentialRequestCollection.Count];
                 _aldetixCredentialRequestCollection.Keys.CopyTo(keys, 0);
-            }
 
-            var output = new string[keys.Length];
-            int i = 0;
-            // The collection is read outside the lock after the keys are copied. An alias removed
-            // by Clear in the meantime throws here.
-            foreach (var alias in keys)
-            {
-                var request = _aldetixCredentialRequestCollection[alias];
-                output[i++] = request.Alias + " (" + request.Status.ToString() + ")";
+                var output = new string[keys.Length];
+                int i = 0;
+                // The collection is read under the same lock as the keys, so Clear or a new request
+                // can't change it in between.
+                foreach (var alias in keys)
+                {
+                    var request = _aldetixCredentialRequestCollection[alias];
+                    output[i++] = request.Alias + " (" + request.Status.ToString() + ")";
+                }
+                return output;
             }
-            return output;
         }
 
         protected abstract string Send(string aliasID, string data);

@@ -22,9 +22,11 @@ namespace au.gov.aldetix.auth.KeyStore
 
         private static string GetVersionInfo(Assembly a, string xsd)
         {
-            Stream sr = a.GetManifestResourceStream(xsd);
-            XmlSchema schema = XmlSchema.Read(sr, null);
-            return schema.Version;
+            using (Stream sr = a.GetManifestResourceStream(xsd))
+            {
+                XmlSchema schema = XmlSchema.Read(sr, null);
+                return schema.Version;
+            }
         }
 
         private string _vcode = _unknown;

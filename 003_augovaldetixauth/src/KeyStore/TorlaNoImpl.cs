@@ -399,8 +399,12 @@ namespace au.gov.aldetix.auth.KeyStore
 
             // go straight into the dictionary to get the alias
             AldetixCredentialImpl cred = GetCredentialImpl(alias);
-            // The cred is not null-checked here. An index entry pointing at a deleted alias would
-            // fail at this point.
+            // An index entry can point at an alias deleted since the last save: that certificate
+            // is unknown too.
+            if (cred == null)
+            {
+                return null;
+            }
             byte[] pkey = cred.P12ByteArray(publicCert, password);
 
             return new X509Certificate2(pkey, password);
@@ -805,7 +809,7 @@ namespace au.gov.aldetix.auth.KeyStore
             // disabled auto renewals if password has changed until after the files are saved
             // i.e. when the keystore is loaded next time, the first time with a (new) correct password
             // will enable the auto renew for the session              
-            if (false == cred.IsOriginal && false == _isAutoRenewDisabled)
+            if (false == cred.IsOriginal && true == _isAutoRenewDisabled)
             {
                 return false;
             }

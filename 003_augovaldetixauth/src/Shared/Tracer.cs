@@ -244,7 +244,8 @@ namespace au.gov.aldetix.auth.Shared
             // nothing.
             if (!this.disposed)
             {
-                if (!IsActive)
+                // The finalizer thread has no entry to match, so only Dispose writes the exit.
+                if (!IsActive || !disposing)
                 {
                     return;
                 }
@@ -273,8 +274,8 @@ namespace au.gov.aldetix.auth.Shared
         /// </summary>
         ~Tracer()
         {
-            // A tracer that is never disposed writes its exit from the finalizer thread, late and
-            // against that thread's indent count.
+            // A tracer that is never disposed writes no exit: the finalizer thread's indent count
+            // has no entry to match it.
             this.Dispose(false);
         }
 

@@ -4,8 +4,13 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Xml;
 using au.gov.aldetix.auth.KeyStore;
 using au.gov.aldetix.auth.KeyStore.Exceptions;
+using Org.BouncyCastle.Asn1.Pkcs;
+using Org.BouncyCastle.Cms;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Pkcs;
 using Xunit;
 
 namespace Security.Tests.KeyStore
@@ -54,7 +59,9 @@ namespace Security.Tests.KeyStore
         private static void AssertRenewed(string path, System.Security.Cryptography.X509Certificates.X509Certificate2 oldCert)
         {
             TorlaNo reopened = TorlaNo.GetInstance(new FileInfo(path));
-            Assert.Contains("Stand-in Registration Authority CA", reopened.GetPublicCertificate("soon").Issuer);
+            var newCert = reopened.GetPublicCertificate("soon");
+            Assert.Contains("Stand-in Registration Authority CA", newCert.Issuer);
+            Assert.Equal(new Org.BouncyCastle.Math.BigInteger(newCert.SerialNumber, 16).ToString(), reopened.GetCredential("soon").SerialNo);
             Assert.Equal("Organisation 12345678901", reopened.GetCredential("soon").OrganisationLegalName);
             Assert.True(reopened.GetPrivateKey("soon", TestKeyStores.Password).HasPrivateKey);
             Assert.Equal(oldCert.Thumbprint, reopened.GetPrivateKey(oldCert, TestKeyStores.Password).Thumbprint);
@@ -75,6 +82,10 @@ namespace Security.Tests.KeyStore
             Assert.False(TorlaNo.GetInstance(config).IsReadyForRenewal("edge"));
             config.Current.expireTimeDays = 11;
             Assert.True(TorlaNo.GetInstance(config).IsReadyForRenewal("edge"));
+
+            // a changed password holds renewal back until the store is saved and read again
+            keyStore.ChangePassword(TestKeyStores.Password, TestKeyStores.Secure("N3wPassword"));
+            Assert.False(keyStore.IsReadyForRenewal("soon"));
         }
 
         [Fact]
@@ -118,6 +129,10 @@ namespace Security.Tests.KeyStore
             keyStore.GetPrivateKey("soon", TestKeyStores.Password);
 
             WaitFor(() => File.ReadAllText(path).Contains("previousKey"));
+            keyStore.Save(); // writes the renewed credential a second time
+            XmlDocument saved = new XmlDocument();
+            saved.Load(path);
+            Assert.Equal(1, saved.GetElementsByTagName("previousKeyType", "http://auth.aldetix.gov.au/credential/xsd/SBRCredentialStore").Count);
             AssertRenewed(path, oldCert);
         }
 
@@ -133,6 +148,13 @@ namespace Security.Tests.KeyStore
             string requestFile = Path.Combine(folder, "soon-Request.xml");
             WaitFor(() => File.Exists(requestFile));
             Assert.Equal(new[] { "soon (Sent)" }, keyStore.OutstandingRequests());
+            XmlDocument request = new XmlDocument();
+            request.Load(requestFile);
+            CmsSignedData cms = new CmsSignedData(Convert.FromBase64String(request.GetElementsByTagName("cmsB64")[0].InnerText));
+            Assert.Equal(CmsSignedGenerator.DigestSha256, cms.GetSignerInfos().GetSigners().Cast<SignerInformation>().Single().DigestAlgOid);
+            Pkcs10CertificationRequest pkcs10 = new Pkcs10CertificationRequest((byte[])cms.SignedContent.GetContent());
+            Assert.Equal(PkcsObjectIdentifiers.Sha256WithRsaEncryption.Id, pkcs10.SignatureAlgorithm.Algorithm.Id);
+            Assert.Equal(2048, ((RsaKeyParameters)pkcs10.GetPublicKey()).Modulus.BitLength);
             File.WriteAllText(Path.Combine(folder, "answer.tmp"), Authority.Answer(File.ReadAllText(requestFile)));
             File.Move(Path.Combine(folder, "answer.tmp"), Path.Combine(folder, "soon-Response.xml"));
 

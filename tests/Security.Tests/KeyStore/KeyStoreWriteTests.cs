@@ -67,8 +67,10 @@ namespace Security.Tests.KeyStore
 
             Assert.Throws<NoSuchAliasException>(() => keyStore.DeleteCredentials(new[] { "user1", "nobody" }));
             Assert.Equal(2, keyStore.GetCredentialCount());
+            var deletedCert = keyStore.GetPublicCertificate("user1");
             keyStore.DeleteCredentials(new[] { "user1", "device1" });
             Assert.Equal(0, keyStore.GetCredentialCount());
+            Assert.Null(keyStore.GetPrivateKey(deletedCert, TestKeyStores.Password));
             keyStore.Save();
             Assert.DoesNotContain("user1", File.ReadAllText(path));
 

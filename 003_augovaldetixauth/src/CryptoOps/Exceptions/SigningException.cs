@@ -27,7 +27,7 @@ namespace au.gov.aldetix.auth.CryptoOps.Exceptions {
 	[Serializable]
 	public class SigningException : CryptoOpsException {
         #region [ PRIVATE STATIC FIELDS ]
-        static private AldetixExceptionDetails details = new AldetixExceptionDetails(typeof(IncorrectPasswordException));
+        static private AldetixExceptionDetails details = new AldetixExceptionDetails(typeof(SigningException));
         #endregion [ PRIVATE STATIC FIELDS ]
 
 		public SigningException()
