@@ -84,12 +84,12 @@ namespace TALLENIA.ALF.Core
 
             // Save the signed XML document to a file specified using the passed string.
             var strFile = SignedFileName;
-            // UTF-8 without a byte order mark; indenting on output changes whitespace that was not
-            // covered by the signature as loaded.
+            // UTF-8 without a byte order mark, and not indented: whitespace added on output would
+            // change the signed content, which was loaded without it.
             var settings = new XmlWriterSettings
             {
                 Encoding = new UTF8Encoding(false),
-                Indent = true
+                Indent = false
             };
             // An existing file at the signed path is overwritten.
             using (var writer = XmlWriter.Create(strFile, settings))

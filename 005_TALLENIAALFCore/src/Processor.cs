@@ -16,14 +16,23 @@ namespace TALLENIA.ALF.Core
         /// </summary>
         public SecureString GetSecureString()
         {
-            // Reads characters until Enter, echoing an asterisk for each one; Backspace and other
-            // control keys are stored as ordinary characters.
+            // Reads characters until Enter, echoing an asterisk for each one; Backspace takes back
+            // the last character, and other control keys are stored as ordinary characters.
             var securePassword = new SecureString();
             char key;
             do
             {
-                key = Console.ReadKey(true).KeyChar;
-                if (key != '\r')
+                var keyInfo = Console.ReadKey(true);
+                key = keyInfo.KeyChar;
+                if (keyInfo.Key == ConsoleKey.Backspace)
+                {
+                    if (securePassword.Length > 0)
+                    {
+                        securePassword.RemoveAt(securePassword.Length - 1);
+                        Console.Write("\b \b");
+                    }
+                }
+                else if (key != '\r')
                 {
                     securePassword.AppendChar(key);
                     Console.Write("*");

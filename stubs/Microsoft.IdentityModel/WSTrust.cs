@@ -102,8 +102,16 @@ namespace Microsoft.IdentityModel.Protocols.WSTrust
                 request.Lifetime.Created, request.Lifetime.Expires, null, null, null);
         }
 
+        public CommunicationState State { get; private set; }
+
         public void Close()
         {
+            State = CommunicationState.Closed;
+        }
+
+        public void Abort()
+        {
+            State = CommunicationState.Closed;
         }
     }
 

@@ -67,8 +67,12 @@ namespace TALLENIA.ALF.Core.Security
             finally
             {
                 // Closing in finally releases the channel and factory even when Issue throws; the
-                // exception from Issue still propagates.
-                if (channel != null) channel.Close();
+                // exception from Issue still propagates. A channel faulted by it is aborted, as
+                // Close would throw there and hide that exception.
+                if (channel != null)
+                {
+                    if (channel.State == CommunicationState.Faulted) channel.Abort(); else channel.Close();
+                }
                 if (factory != null) factory.Close();
             }
 

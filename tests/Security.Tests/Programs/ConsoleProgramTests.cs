@@ -40,7 +40,7 @@ namespace Security.Tests.Programs
 
         internal static void AssertSignatureVerifies(string signedFile)
         {
-            XmlDocument doc = new XmlDocument();
+            XmlDocument doc = new XmlDocument { PreserveWhitespace = true };
             doc.Load(signedFile);
             SignedXml signedXml = new SignedXml(doc);
             signedXml.LoadXml((XmlElement)doc.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
