@@ -21,7 +21,10 @@ namespace ALF.TestHarness
         public static void SignXmlFile(string FileName, string SignedFileName, X509Certificate2 certificate)
         {
             var doc = new XmlDocument { PreserveWhitespace = false, XmlResolver = null };
-            doc.Load((new XmlTextReader(FileName) { XmlResolver = null, DtdProcessing = DtdProcessing.Prohibit }));
+            using (var reader = new XmlTextReader(FileName) { XmlResolver = null, DtdProcessing = DtdProcessing.Prohibit })
+            {
+                doc.Load(reader);
+            }
 
             // An empty URI references the whole document, so the enveloped transform is needed to
             // leave the signature element itself out of the digest.

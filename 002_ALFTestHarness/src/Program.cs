@@ -38,8 +38,7 @@ namespace ALF.TestHarness
                 {
                     Console.WriteLine(string.Format("{2}Retrieving certificate for AusKey [{0}] from the keystore at [{1}]", arguments.AusKeySubjectId, arguments.Keystore, Environment.NewLine));
                     certificate = testHarnessProcessor.GetCertificate(arguments.Keystore, arguments.AusKeySubjectId, securePassword);
-                    // Only the subject-id path stops early on a missing certificate; the name path
-                    // can carry a null certificate into signing.
+                    // Both paths stop early on a missing certificate, before anything is signed.
                     if (certificate == null)
                     {
                         Console.WriteLine(string.Format("Sorry! Could not find Certificate for AusKey [{0}] from the keystore at [{1}]", arguments.AusKeySubjectId, arguments.Keystore, Environment.NewLine));
@@ -50,6 +49,11 @@ namespace ALF.TestHarness
                 {
                     certificate = testHarnessProcessor.GetCertificate(arguments.Keystore, arguments.FirstName, arguments.Surname, securePassword);
                     Console.WriteLine(string.Format("{3}Retrieving certificate for [{0} {1}] from the keystore at [{2}]", arguments.FirstName, arguments.Surname, arguments.Keystore, Environment.NewLine));
+                    if (certificate == null)
+                    {
+                        Console.WriteLine(string.Format("Sorry! Could not find Certificate for [{0} {1}] from the keystore at [{2}]", arguments.FirstName, arguments.Surname, arguments.Keystore));
+                        return;
+                    }
                 }
 
                 // A blank unsigned file setting skips signing and submission entirely; only a
@@ -129,14 +133,14 @@ namespace ALF.TestHarness
         private static TestHarnessRunArguments ExtractArguments(string[] args)
         {
             TestHarnessRunArguments arguments = new TestHarnessRunArguments();
-            arguments.Keystore = ConfigurationManager.AppSettings["KeyStoreFile"].ToString();
-            arguments.AusKeySubjectId = ConfigurationManager.AppSettings["AusKeySubjectId"].ToString();
-            arguments.UnsignedXmlFileName = ConfigurationManager.AppSettings["UnsignedXmlFile"].ToString();
-            arguments.SignedXmlFileName = ConfigurationManager.AppSettings["SignedXMLFile"].ToString();
-            arguments.EmailAddress = ConfigurationManager.AppSettings["EmailAddress"].ToString();
-            arguments.FirstName = ConfigurationManager.AppSettings["FirstName"].ToString();
-            arguments.Surname = ConfigurationManager.AppSettings["Surname"].ToString();
-            arguments.OneTimeToken = ConfigurationManager.AppSettings["OneTimeToken"].ToString();
+            arguments.Keystore = ConfigurationManager.AppSettings["KeyStoreFile"];
+            arguments.AusKeySubjectId = ConfigurationManager.AppSettings["AusKeySubjectId"];
+            arguments.UnsignedXmlFileName = ConfigurationManager.AppSettings["UnsignedXmlFile"];
+            arguments.SignedXmlFileName = ConfigurationManager.AppSettings["SignedXMLFile"];
+            arguments.EmailAddress = ConfigurationManager.AppSettings["EmailAddress"];
+            arguments.FirstName = ConfigurationManager.AppSettings["FirstName"];
+            arguments.Surname = ConfigurationManager.AppSettings["Surname"];
+            arguments.OneTimeToken = ConfigurationManager.AppSettings["OneTimeToken"];
 
             return arguments;
         }

@@ -63,10 +63,19 @@ namespace ALF.TestHarness
             {
                 // Reading with intercept true keeps the typed characters off the screen; each one
                 // is echoed as an asterisk instead.
-                key = Console.ReadKey(true).KeyChar;
-                // Enter ends input. Backspace and other control keys are appended as characters,
-                // and an immediate Enter gives an empty password.
-                if (key != '\r')
+                ConsoleKeyInfo keyInfo = Console.ReadKey(true);
+                key = keyInfo.KeyChar;
+                // Enter ends input. Backspace takes back the last character, other control keys are
+                // appended as characters, and an immediate Enter gives an empty password.
+                if (keyInfo.Key == ConsoleKey.Backspace)
+                {
+                    if (password.Length > 0)
+                    {
+                        password.RemoveAt(password.Length - 1);
+                        Console.Write("\b \b");
+                    }
+                }
+                else if (key != '\r')
                 {
                     password.AppendChar(key);
                     Console.Write("*");

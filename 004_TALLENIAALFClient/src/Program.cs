@@ -53,6 +53,11 @@ namespace TALLENIA.ALF.Client
                 {
                     certificate = clientProcessor.GetCertificate(runArguments.Keystore, runArguments.FirstName, runArguments.Surname, password);
                     Console.WriteLine($"{Environment.NewLine}Retrieving certificate for [{runArguments.FirstName} {runArguments.Surname}] from the keystore at [{runArguments.Keystore}]");
+                    if (certificate == null)
+                    {
+                        Console.WriteLine($"Sorry! Could not find Certificate for [{runArguments.FirstName} {runArguments.Surname}] from the keystore at [{runArguments.Keystore}]");
+                        return;
+                    }
                 }
 
                 if (!string.IsNullOrWhiteSpace(runArguments.UnsignedXmlFileName))

@@ -72,10 +72,12 @@ namespace ALF.TestHarness.Security
             }
             finally
             {
-                // The channel is closed before its factory. If Close throws on a faulted channel,
-                // that exception replaces the original one.
+                // The channel is closed before its factory. A faulted channel is aborted instead,
+                // as Close would throw there and replace the original exception.
                 if (channel != null)
-                    channel.Close();
+                {
+                    if (channel.State == CommunicationState.Faulted) channel.Abort(); else channel.Close();
+                }
 
                 if (factory != null)
                     factory.Close();
