@@ -13,7 +13,10 @@ using au.gov.aldetix.auth.CryptoOps.Exceptions;
 namespace au.gov.aldetix.auth.CryptoOps {
     internal static class SecurePasswordOperations {
         #region [ PRIVATE FUNCTIONS ]
-        private const int STOREKEY_ITERATION_COUNT = 1024;
+        // The count is stored with each encrypted key, so keys written with an older count still
+        // decrypt. The scheme stays PKCS#12 SHA-1/3DES, the one the keystore files and the
+        // PKCS#12 export are read with.
+        private const int STOREKEY_ITERATION_COUNT = 100000;
 
         private static bool PasswordMatchesPolicy(char[] pwd) {
             Boolean numMatch = false;

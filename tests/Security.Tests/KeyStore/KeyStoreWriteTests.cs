@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using au.gov.aldetix.auth.KeyStore;
 using au.gov.aldetix.auth.KeyStore.Exceptions;
+using Org.BouncyCastle.Asn1.Pkcs;
 using Xunit;
 
 namespace Security.Tests.KeyStore
@@ -113,6 +115,11 @@ namespace Security.Tests.KeyStore
             TorlaNo reopened = TorlaNo.GetInstance(new FileInfo(path));
             Assert.True(reopened.GetPrivateKey("user1", newPassword).HasPrivateKey);
             Assert.Throws<IncorrectPasswordException>(() => reopened.GetPrivateKey("user1", TestKeyStores.Password));
+
+            XmlDocument saved = new XmlDocument();
+            saved.Load(path);
+            var key = EncryptedPrivateKeyInfo.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(Convert.FromBase64String(saved.GetElementsByTagName("protectedPrivateKey", "http://auth.aldetix.gov.au/credential/xsd/SBRCredentialStore")[0].InnerText)));
+            Assert.Equal(100000, Pkcs12PbeParams.GetInstance(key.EncryptionAlgorithm.Parameters).Iterations.IntValue);
         }
 
         [Fact]
