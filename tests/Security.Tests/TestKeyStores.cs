@@ -45,6 +45,8 @@ namespace Security.Tests
     internal static class TestKeyStores
     {
         public const string PasswordText = "Passw0rd!";
+        /// <summary>The namespace of the keystore file's elements.</summary>
+        public const string StoreNamespace = "http://auth.aldetix.gov.au/credential/xsd/SBRCredentialStore";
         private static readonly SecureRandom Random = new SecureRandom();
         private static readonly AsymmetricCipherKeyPair CaKeys = NewKeys();
         public static readonly X509Certificate CaCert = Issue(new X509Name("CN=Test CA, C=AU"), CaKeys.Public, DateTime.Now.AddYears(-1), DateTime.Now.AddYears(20));

@@ -132,7 +132,7 @@ namespace Security.Tests.KeyStore
             keyStore.Save(); // writes the renewed credential a second time
             XmlDocument saved = new XmlDocument();
             saved.Load(path);
-            Assert.Equal(1, saved.GetElementsByTagName("previousKeyType", "http://auth.aldetix.gov.au/credential/xsd/SBRCredentialStore").Count);
+            Assert.Equal(1, saved.GetElementsByTagName("previousKeyType", TestKeyStores.StoreNamespace).Count);
             AssertRenewed(path, oldCert);
         }
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using au.gov.aldetix.auth.KeyStore;
 using au.gov.aldetix.auth.KeyStore.Exceptions;
+using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Pkcs;
 using Xunit;
 
@@ -118,7 +119,7 @@ namespace Security.Tests.KeyStore
 
             XmlDocument saved = new XmlDocument();
             saved.Load(path);
-            var key = EncryptedPrivateKeyInfo.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(Convert.FromBase64String(saved.GetElementsByTagName("protectedPrivateKey", "http://auth.aldetix.gov.au/credential/xsd/SBRCredentialStore")[0].InnerText)));
+            var key = EncryptedPrivateKeyInfo.GetInstance(Asn1Object.FromByteArray(Convert.FromBase64String(saved.GetElementsByTagName("protectedPrivateKey", TestKeyStores.StoreNamespace)[0].InnerText)));
             Assert.Equal(100000, Pkcs12PbeParams.GetInstance(key.EncryptionAlgorithm.Parameters).Iterations.IntValue);
         }
 
