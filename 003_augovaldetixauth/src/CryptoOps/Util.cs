@@ -165,16 +165,12 @@ namespace au.gov.aldetix.auth.CryptoOps
 
         public static string Utf8ByteArrayToString(byte[] bytes)
         {
-            var enc = Encoding.UTF8;
-            string s = enc.GetString(bytes, 0, bytes.Length);
-            return s;
+            return Encoding.UTF8.GetString(bytes, 0, bytes.Length);
         }
 
         public static byte[] StringToUtf8ByteArray(string str)
         {
-            var enc = Encoding.UTF8;
-            byte[] b = enc.GetBytes(str);
-            return b;
+            return Encoding.UTF8.GetBytes(str);
         }
 
         public static void WriteStreamAsBytes(Stream stream, string str)
@@ -188,7 +184,7 @@ namespace au.gov.aldetix.auth.CryptoOps
             stream.Write(b, 0, b.Length);
         }
 
-        public static byte[] MakePKCS12(byte[] p7SignedData, EncryptedPrivateKeyInfo epki, byte[] Salt, SecureString password)
+        public static byte[] MakePKCS12(byte[] p7SignedData, EncryptedPrivateKeyInfo epki, byte[] salt, SecureString password)
         {
             var p7SignedDataAsnIn = new Asn1StreamParser(p7SignedData);
             Asn1Encodable ans = p7SignedDataAsnIn.ReadObject().ToAsn1Object();
@@ -198,24 +194,20 @@ namespace au.gov.aldetix.auth.CryptoOps
             SignedData sd = SignedData.GetInstance(Asn1Sequence.GetInstance(so));
 
             ContentInfo authSafe = createAuthSafe(sd, epki);
-            MacData macData = createMacData(authSafe, Salt, password);
+            MacData macData = createMacData(authSafe, salt, password);
 
             var pfx = new Pfx(authSafe, macData);
             return pfx.GetDerEncoded();
         }
 
-        private static MacData createMacData(ContentInfo authSafe, byte[] Salt, SecureString password)
+        private static MacData createMacData(ContentInfo authSafe, byte[] salt, SecureString password)
         {
-            var oId = PFX_MAC_ALGORITHM_ID;
-            int iterationCount = PFX_ITERATION_COUNT;
-            bool forDecryption = false;
             var authSafeOctetString = (Asn1OctetString)authSafe.Content;
-            byte[] salt = Salt;
 
-            Asn1Encodable p = PbeUtilities.GenerateAlgorithmParameters(oId, salt, iterationCount);
-            ICipherParameters key = SecurePasswordOperations.GenerateCipherParameters(oId, password, forDecryption, p);
+            Asn1Encodable p = PbeUtilities.GenerateAlgorithmParameters(PFX_MAC_ALGORITHM_ID, salt, PFX_ITERATION_COUNT);
+            ICipherParameters key = SecurePasswordOperations.GenerateCipherParameters(PFX_MAC_ALGORITHM_ID, password, false, p);
 
-            IMac mac = (IMac)PbeUtilities.CreateEngine(oId);
+            IMac mac = (IMac)PbeUtilities.CreateEngine(PFX_MAC_ALGORITHM_ID);
             mac.Init(key);
             mac.BlockUpdate(authSafeOctetString.GetOctets(), 0, authSafeOctetString.GetOctets().Length);
 
@@ -223,7 +215,7 @@ namespace au.gov.aldetix.auth.CryptoOps
             var sha1X509 = new AlgorithmIdentifier(OiwObjectIdentifiers.IdSha1, DerNull.Instance);
             var signedDataDigestInfo = new DigestInfo(sha1X509, dataMacDigest);
 
-            return new MacData(signedDataDigestInfo, salt, iterationCount);
+            return new MacData(signedDataDigestInfo, salt, PFX_ITERATION_COUNT);
         }
 
         private static ContentInfo createAuthSafe(SignedData p7cSignedDataChain, EncryptedPrivateKeyInfo encryptedPrivateKeyInfo)
@@ -236,9 +228,8 @@ namespace au.gov.aldetix.auth.CryptoOps
                 chain.Add(next);
             }
 
-            var user = new X509Certificate(X509CertificateStructure.GetInstance((chain[0])));
-            var subKeyStruc = user.GetPublicKey();
-            var publicKey = (RsaKeyParameters)subKeyStruc;
+            var user = new X509Certificate(X509CertificateStructure.GetInstance(chain[0]));
+            var publicKey = (RsaKeyParameters)user.GetPublicKey();
 
             // should create authsafe-
             // a) contents:
@@ -291,9 +282,8 @@ namespace au.gov.aldetix.auth.CryptoOps
         {
             var chainAsn1Seq = new List<Asn1Encodable>();
 
-            var user = new X509Certificate(X509CertificateStructure.GetInstance((userCert)));
-            var subKeyStruc = user.GetPublicKey();
-            var publicKey = (RsaKeyParameters)subKeyStruc;
+            var user = new X509Certificate(X509CertificateStructure.GetInstance(userCert));
+            var publicKey = (RsaKeyParameters)user.GetPublicKey();
 
             // bag attributes - the one we want is #pkcs9-at-localKeyId (#keyId)
             // in the case of pkcs12, this is not used except for cross-referencing bags (assoicating bag with a key)
@@ -331,18 +321,12 @@ namespace au.gov.aldetix.auth.CryptoOps
 
         public static byte[] GenerateHMac(byte[] value, byte[] salt)
         {
-            var p1 = PFX_MAC_KEY_ALGORITHM_NAME;
-            var p2 = "HMac-SHA1";
-            var p3 = PFX_ITERATION_COUNT;
+            char[] password = Utf8ByteArrayToString(new byte[1]).ToCharArray();
 
-            var bytes = new byte[1] { (byte)0 };
-            var str = Util.Utf8ByteArrayToString(bytes);
-            var p4 = str.ToCharArray();
+            Asn1Encodable p = PbeUtilities.GenerateAlgorithmParameters(PFX_MAC_KEY_ALGORITHM_NAME, salt, PFX_ITERATION_COUNT);
+            ICipherParameters key = PbeUtilities.GenerateCipherParameters(PFX_MAC_KEY_ALGORITHM_NAME, password, p);
 
-            Asn1Encodable p = PbeUtilities.GenerateAlgorithmParameters(p1, salt, p3);
-            ICipherParameters key = PbeUtilities.GenerateCipherParameters(p1, p4, p);
-
-            IMac produceIntegrityMac = MacUtilities.GetMac(p2);
+            IMac produceIntegrityMac = MacUtilities.GetMac(PFX_MAC_ALGORITHM_NAME);
             produceIntegrityMac.Init(key);
             produceIntegrityMac.Reset();
             produceIntegrityMac.BlockUpdate(value, 0, value.Length);
@@ -396,30 +380,27 @@ namespace au.gov.aldetix.auth.CryptoOps
 
         public static void FileDump(string filename, byte[] bytes)
         {
-            byte[] b = Base64Encode(bytes);
-            var f = new FileStream(filename, FileMode.Create);
-            var l = b.Length;
-            f.Write(b, 0, l);
-            f.Close();
+            byte[] encoded = Base64Encode(bytes);
+            var stream = new FileStream(filename, FileMode.Create);
+            stream.Write(encoded, 0, encoded.Length);
+            stream.Close();
         }
 
         public static void FileDump(string filename, char[] str)
         {
-            var s = new StreamWriter(filename, false, Encoding.UTF8);
-            s.Write(str);
-            s.Close();
+            var writer = new StreamWriter(filename, false, Encoding.UTF8);
+            writer.Write(str);
+            writer.Close();
         }
 
         public static byte[] FileUndump(string filename)
         {
-            var i = new FileInfo(filename);
-            var b = new byte[i.Length];
-            var f = new FileStream(filename, FileMode.Open);
-            var l = b.Length;
-            f.Read(b, 0, l);
-            f.Close();
+            var encoded = new byte[new FileInfo(filename).Length];
+            var stream = new FileStream(filename, FileMode.Open);
+            stream.Read(encoded, 0, encoded.Length);
+            stream.Close();
 
-            return Base64Decode(b);
+            return Base64Decode(encoded);
         }
 
         public static byte[] CreateSalt()
