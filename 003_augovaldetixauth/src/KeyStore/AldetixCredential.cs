@@ -6,7 +6,7 @@ using au.gov.aldetix.auth.Shared;
 namespace au.gov.aldetix.auth.KeyStore
 {
     /// <summary>
-    /// Representing a certificate in the <see cref="CacheKeyStore"/>.
+    /// Representing a certificate in the <see cref="TorlaNo"/>.
     /// </summary>
     public abstract class AldetixCredential
     {

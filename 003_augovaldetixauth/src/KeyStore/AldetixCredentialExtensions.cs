@@ -246,14 +246,14 @@ namespace au.gov.aldetix.auth.KeyStore
             // This should be a clone of the _extensions element tree and we break the tree 
             // apart and create our own dictionaries etc the cloned _extensions 
             // will always be serializable on its' own.
-            XmlElement j = _element.CloneNode(true) as XmlElement;
+            XmlElement extensionList = _element.CloneNode(true) as XmlElement;
             // Name is the qualified name, so a prefixed extensionList element fails this check and
             // raises KeyStoreInvalidException.
-            if (j.Name.Equals(EXTENSION_LIST_ELEMENT_NAME))        // element name should always be 'exentesionList'
+            if (extensionList.Name.Equals(EXTENSION_LIST_ELEMENT_NAME))        // element name should always be 'exentesionList'
             {
                 // This node list is live, so removing previousKey elements later shrinks it; the
                 // removal loop relies on that.
-                XmlNodeList prevKeyElems = j.GetElementsByTagName(PREVIOUS_KEY_ELEMENT_NAME, NAMESPACE_URI);
+                XmlNodeList prevKeyElems = extensionList.GetElementsByTagName(PREVIOUS_KEY_ELEMENT_NAME, NAMESPACE_URI);
                 for (int i = 0; i < prevKeyElems.Count; i++)
                 {
                     XmlElement prevKeyElem = (XmlElement)prevKeyElems.Item(i);
@@ -310,7 +310,7 @@ namespace au.gov.aldetix.auth.KeyStore
                 }
 
                 // remove the previous key elements from this
-                XmlNodeList previousKeyTypeNodeList = j.GetElementsByTagName(PREVIOUS_KEY_TYPE_ELEMENT_NAME, NAMESPACE_URI);
+                XmlNodeList previousKeyTypeNodeList = extensionList.GetElementsByTagName(PREVIOUS_KEY_TYPE_ELEMENT_NAME, NAMESPACE_URI);
                 // Only a single previousKeyType element is stripped; with none or several, the
                 // clone keeps the previousKey elements as they are.
                 if (previousKeyTypeNodeList != null && previousKeyTypeNodeList.Count == 1)
@@ -328,13 +328,13 @@ namespace au.gov.aldetix.auth.KeyStore
 
                     // if there is no longer any child nodes of this element remove it from the whole set of extensions                      
                     if (!previousKeyTypeElement.HasChildNodes)               
-                        j.RemoveChild(previousKeyTypeElement);
+                        extensionList.RemoveChild(previousKeyTypeElement);
                     
                 }
 
                 // From here on the element holds only extensions other than previous keys;
                 // previous keys are written back from the dictionary.
-                _element = j;
+                _element = extensionList;
 
             }
             else
@@ -491,7 +491,7 @@ namespace au.gov.aldetix.auth.KeyStore
                 // convert these to base 64
                 string encodedIntegrityValue = System.Text.Encoding.ASCII.GetString(Util.Base64Encode(pk.IntegrityValue));
                 string privateKeyEncoded = System.Text.Encoding.ASCII.GetString(Util.Base64Encode(pk.ProtectedPrivateKeys.Original.ByteArray));
-                string publicCertEncoded = System.Text.Encoding.ASCII.GetString(Util.Base64Encode(pk.PublicCertificate.ByteArray)); ;
+                string publicCertEncoded = System.Text.Encoding.ASCII.GetString(Util.Base64Encode(pk.PublicCertificate.ByteArray));
 
 
                 XmlElement previousKeyEl = _element.OwnerDocument.CreateElement(PREVIOUS_KEY_ELEMENT_NAME, NAMESPACE_URI);
@@ -526,14 +526,9 @@ namespace au.gov.aldetix.auth.KeyStore
         /// <param name="minutesToRetain"></param>
         public void AddPreviousKey(P8 privKey, P7C publicCert, int minutesToRetain)
         {
-            P8 pvkCopy = privKey;
-            P7C pubCopy = publicCert;
-
-            // compute retain until
-            DateTime now = DateTime.Now;
             // Retention is counted from now in local time; the integrity value is computed
             // straight away with the credential salt.
-            PreviousKey pk = new PreviousKey(pvkCopy, pubCopy, now.AddMinutes(minutesToRetain), _salt);
+            PreviousKey pk = new PreviousKey(privKey, publicCert, DateTime.Now.AddMinutes(minutesToRetain), _salt);
 
             string indexkey = GenerateIndexKey(publicCert.CertificateCollection[0]);
             // Assigning by index replaces an existing entry for the same certificate instead of

@@ -4,7 +4,7 @@ namespace au.gov.aldetix.auth.KeyStore
     using System.IO;
 
     /// <summary>
-    /// Container class for defaults configuration of <see cref="KeyStoreFile"/>.
+    /// Container class for defaults configuration of <see cref="TorlaNo"/>.
     /// </summary>
     internal static class AldetixDefaults
     {

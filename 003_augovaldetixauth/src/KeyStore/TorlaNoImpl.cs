@@ -658,7 +658,7 @@ namespace au.gov.aldetix.auth.KeyStore
                 throw new IncorrectTargetPasswordException();
             }
 
-            AldetixCredentialImpl copy = cred .Copy();
+            AldetixCredentialImpl copy = cred.Copy();
             // Only the copy is re-encrypted. The source credential keeps its password.
             copy.ChangePassword(password, toPassword);
             copy.IsAdded = true;
@@ -822,7 +822,7 @@ namespace au.gov.aldetix.auth.KeyStore
             // Renewal is due once expiry falls within the window. With 3 months and 10 days
             // configured, a certificate expiring sooner than now plus 3 months plus 10 days is
             // ready. The month count is never below the default.
-            if (now.AddMonths(Math.Max(AldetixDefaults.Cfg.ExpireTimeMonths, Config.Current.expireTimeMonths)).AddDays((double)Config.Current.expireTimeDays) < cred.NotAfter)
+            if (now.AddMonths(Math.Max(AldetixDefaults.Cfg.ExpireTimeMonths, Config.Current.expireTimeMonths)).AddDays(Config.Current.expireTimeDays) < cred.NotAfter)
             {
                 return false;
             }

@@ -88,10 +88,8 @@ namespace au.gov.aldetix.auth.KeyStore
 			// so we create the data structure returned by the serializer and apply our own operations to
 			// our internal working data structures.
 
-            credentialStore cs = new credentialStore();
-
             XmlSerializer xs = new XmlSerializer(typeof(credentialStore));
-			cs = (credentialStore)xs.Deserialize(stream);
+			credentialStore cs = (credentialStore)xs.Deserialize(stream);
 
 			// populate our dictionary from the credentials sequence
 
@@ -263,7 +261,7 @@ namespace au.gov.aldetix.auth.KeyStore
             }
             else
             {
-                AldetixCredentialImplDevice aldetixDevice = aldetixCred as AldetixCredentialImplDevice; ;
+                AldetixCredentialImplDevice aldetixDevice = aldetixCred as AldetixCredentialImplDevice;
                 cscc.name1 = aldetixDevice.DeviceName;
                 // Devices get empty strings rather than null for name2 and personId.
                 cscc.name2 = cscc.personId = string.Empty;

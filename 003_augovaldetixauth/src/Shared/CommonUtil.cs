@@ -60,15 +60,15 @@ namespace au.gov.aldetix.auth.Shared
 
             if (method != null)
             {
-                MethodInfo method1 = method as MethodInfo;
+                MethodInfo methodInfo = method as MethodInfo;
 
-                if (method1 != null)
+                if (methodInfo != null)
                 {
                     // type and class name
                     string classnamespace = method.DeclaringType.FullName;
 
                     // get method name
-                    result = method1.ToString();
+                    result = methodInfo.ToString();
 
                     // split to remove "Void|Int32.." part
                     string[] method_split = result.Split(new[] { ' ' });
