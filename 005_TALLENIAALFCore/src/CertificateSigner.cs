@@ -83,7 +83,6 @@ namespace TALLENIA.ALF.Core
             doc.DocumentElement.AppendChild(doc.ImportNode(xmlDigitalSignature, true));
 
             // Save the signed XML document to a file specified using the passed string.
-            var strFile = SignedFileName;
             // UTF-8 without a byte order mark, and not indented: whitespace added on output would
             // change the signed content, which was loaded without it.
             var settings = new XmlWriterSettings
@@ -92,7 +91,7 @@ namespace TALLENIA.ALF.Core
                 Indent = false
             };
             // An existing file at the signed path is overwritten.
-            using (var writer = XmlWriter.Create(strFile, settings))
+            using (var writer = XmlWriter.Create(SignedFileName, settings))
             {
                 doc.WriteTo(writer);
             }
