@@ -308,7 +308,7 @@ namespace ALF_GUI_Client
 
         private void frmALFGUI_Load(object sender, EventArgs e)
         {
-            // The setting keys must match the ones written in button1_Click, or saved defaults
+            // The setting keys must match the ones written in btnSaveAsDefault_Click, or saved defaults
             // will not come back on the next start.
             txtKeystore.Text = Properties.Settings.Default["Keystore"].ToString();
             txtXMLFile.Text = Properties.Settings.Default["InputXMLFile"].ToString();
@@ -330,7 +330,7 @@ namespace ALF_GUI_Client
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnSaveAsDefault_Click(object sender, EventArgs e)
         {
             Properties.Settings.Default["Keystore"] = txtKeystore.Text;
             Properties.Settings.Default["InputXMLFile"] = txtXMLFile.Text;

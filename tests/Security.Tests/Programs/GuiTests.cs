@@ -121,7 +121,7 @@ namespace Security.Tests.Programs
             {
                 Form form = OpenForm();
                 Fill(form, "lodgement-to-keep.xml");
-                Control<Button>(form, "button1").PerformClick();
+                Control<Button>(form, "btnSaveAsDefault").PerformClick();
                 form.Close();
             });
             Settings.Reload();

@@ -40,7 +40,7 @@ namespace TALLENIA.ALF.GUI
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.Button btnKeystore;
         private System.Windows.Forms.TextBox txtKeystore;
-        private System.Windows.Forms.Button button1;
+        private System.Windows.Forms.Button btnSaveAsDefault;
         private System.Windows.Forms.Label label6;
         private System.Windows.Forms.TextBox txtOneTimeToken;
         private System.Windows.Forms.TextBox txtOutput;
@@ -78,7 +78,7 @@ namespace TALLENIA.ALF.GUI
             this.label3 = new System.Windows.Forms.Label();
             this.btnKeystore = new System.Windows.Forms.Button();
             this.txtKeystore = new System.Windows.Forms.TextBox();
-            this.button1 = new System.Windows.Forms.Button();
+            this.btnSaveAsDefault = new System.Windows.Forms.Button();
             this.label6 = new System.Windows.Forms.Label();
             this.txtOneTimeToken = new System.Windows.Forms.TextBox();
             this.txtOutput = new System.Windows.Forms.TextBox();
@@ -250,16 +250,16 @@ namespace TALLENIA.ALF.GUI
             this.txtKeystore.Size = new System.Drawing.Size(579, 20);
             this.txtKeystore.TabIndex = 1;
             // 
-            // button1
+            // btnSaveAsDefault
             // 
-            this.button1.Location = new System.Drawing.Point(679, 187);
-            this.button1.Margin = new System.Windows.Forms.Padding(2);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(90, 27);
-            this.button1.TabIndex = 12;
-            this.button1.Text = "Save as Default";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new System.EventHandler(this.button1_Click);
+            this.btnSaveAsDefault.Location = new System.Drawing.Point(679, 187);
+            this.btnSaveAsDefault.Margin = new System.Windows.Forms.Padding(2);
+            this.btnSaveAsDefault.Name = "btnSaveAsDefault";
+            this.btnSaveAsDefault.Size = new System.Drawing.Size(90, 27);
+            this.btnSaveAsDefault.TabIndex = 12;
+            this.btnSaveAsDefault.Text = "Save as Default";
+            this.btnSaveAsDefault.UseVisualStyleBackColor = true;
+            this.btnSaveAsDefault.Click += new System.EventHandler(this.btnSaveAsDefault_Click);
             // 
             // label6
             // 
@@ -340,7 +340,7 @@ namespace TALLENIA.ALF.GUI
             this.Controls.Add(this.txtOutput);
             this.Controls.Add(this.label6);
             this.Controls.Add(this.txtOneTimeToken);
-            this.Controls.Add(this.button1);
+            this.Controls.Add(this.btnSaveAsDefault);
             this.Controls.Add(this.label3);
             this.Controls.Add(this.btnKeystore);
             this.Controls.Add(this.txtKeystore);

@@ -294,7 +294,7 @@ namespace TALLENIA.ALF.GUI
         /// Saves the current field values as defaults for the next launch, including the password
         /// encrypted for the current user. The endpoint and the one-time token are not saved.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void btnSaveAsDefault_Click(object sender, EventArgs e)
         {
             Settings.Default["Keystore"] = txtKeystore.Text;
             Settings.Default["InputXMLFile"] = txtXMLFile.Text;
